@@ -1,0 +1,48 @@
+using System;
+using Autodesk.Revit;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Visual;
+
+
+namespace Alviria.Revit.SphericalShotsAPI
+{    
+    /// <summary>
+    /// Holds shared exception objects; the private constructors prevent it from being created or
+    /// copied.
+    /// </summary>
+    public class ShotpointCreationExceptions
+    {
+        //
+        //  Restrict constructors
+        //
+        private ShotpointCreationExceptions(
+          ShotpointCreationExceptions A_0
+        )
+        {
+            throw new System.InvalidOperationException(
+              "cannot be copy-constructed"
+            );
+        }
+
+        private ShotpointCreationExceptions()
+        {
+        }
+
+        /// <summary>
+        /// Returns the same exception object every time.
+        /// </summary>
+        public static System.Exception InvalidViewException
+        {
+            get
+            {
+                return invalidViewException_;
+            }
+        }
+
+        //
+        //  Error string for invalid parent view
+        //
+        private static System.Exception invalidViewException_ =
+          new System.Exception("Invalid parent view");
+    }
+}
