@@ -424,7 +424,7 @@ namespace Alviria.Revit.SphericalShotsAPI
         /// Aims a new camera using the stored position, direction and up vector. The shotpoint's
         /// data is not changed. It returns false only when the creator or its scene is null.
         /// </summary>
-        public bool MakeShot(SceneCreator sceneCreator)
+        public unsafe bool MakeShot(SceneCreator sceneCreator)
         {
             if (sceneCreator != null && sceneCreator.getScene() != null)
             {

@@ -1,7 +1,6 @@
 using System;
 using Autodesk.Revit;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Visual;
 
 
 namespace Alviria.Revit.SphericalShotsAPI

@@ -577,7 +577,7 @@ namespace Alviria.Revit.SphericalShotsAPI
 		}
 
 		/// <summary>
-		/// Native scene pointers start null and getScene returns null until a scene is assigned.
+		/// Native scene pointers start null and getScene returns null until createScene builds one.
 		/// </summary>
 		public unsafe SceneCreator()
 		{
@@ -588,6 +588,98 @@ namespace Alviria.Revit.SphericalShotsAPI
 			m_DisplayScaleName = string.Empty;
 			m_DisplayPropertyName = string.Empty;
 			m_DisplayScale = new Dictionary<double, Color>();
+		}
+
+		/// <summary>
+		/// Builds the scene from the faces of what the view shows: their triangles, the edges to
+		/// leave out, and a brush for each triangle. Shot point markers are not part of it.
+		/// </summary>
+		public unsafe void createScene(View view)
+		{
+			Document document = view.Document;
+			RevitGeometryConverter geometryConverter = new RevitGeometryConverter();
+			RevitFaceConverter faceConverter = new RevitFaceConverter(document, geometryConverter);
+			Options options = new Options();
+			options.View = view;
+			options.ComputeReferences = true;
+			FilteredElementCollector collector = new FilteredElementCollector(document, view.Id);
+			foreach (Element element in collector.ToElements())
+			{
+				if (element is DirectShape shape && Shotpoint.IsShotpoint(shape))
+				{
+					continue;
+				}
+				GeometryElement geometry = element.get_Geometry(options);
+				if (geometry == null)
+				{
+					continue;
+				}
+				foreach (GeometryObject geometryObject in geometry)
+				{
+					if (geometryObject is Solid solid)
+					{
+						foreach (Face face in solid.Faces)
+						{
+							faceConverter.convertFace(face);
+						}
+					}
+				}
+			}
+			collector.Dispose();
+
+			m_Points = SnapshotLib.Geometry.Points3d.create();
+			foreach (AdvancedXYZ point in geometryConverter.getPoints())
+			{
+				m_Points->add(point.X, point.Y, point.Z);
+			}
+			Dictionary<ElementId, Color> materialColors = new Dictionary<ElementId, Color>();
+			foreach (ElementId materialId in geometryConverter.getMaterialIds())
+			{
+				Material material = document.GetElement(materialId) as Material;
+				materialColors.Add(materialId, material?.Color ?? new Color(128, 128, 128));
+			}
+			m_Brushes = SnapshotLib.Base.Brushes.create();
+			m_Objects = SnapshotLib.Scene.Objects.create();
+			foreach (KeyValuePair<int, List<int>> face in faceConverter.getFaces())
+			{
+				faceConverter.getProperties().TryGetValue(face.Key, out Dictionary<string, double> properties);
+				foreach (int regionId in face.Value)
+				{
+					Color color = materialColors[faceConverter.getMaterials()[regionId]];
+					if (m_DisplayPropertyName != string.Empty && m_DisplayScale.Count > 0 && properties != null && properties.TryGetValue(m_DisplayPropertyName, out double value))
+					{
+						color = GetDisplayColor(value);
+					}
+					int brush = m_Brushes->add(color.Red, color.Green, color.Blue);
+					int excludedEdges = 0;
+					foreach (int edge in faceConverter.getRegionsExcludedEdges()[regionId])
+					{
+						excludedEdges |= 1 << (edge - 1);
+					}
+					List<AdvancedXYZ> region = faceConverter.getRegions()[regionId];
+					m_Objects->addTriangle(geometryConverter.getPointIndex(region[0]), geometryConverter.getPointIndex(region[1]), geometryConverter.getPointIndex(region[2]), brush, excludedEdges);
+				}
+			}
+			m_Scene = SnapshotLib.Scene.Scene3D.create(m_Points, m_Objects, m_Brushes);
+		}
+
+		/// <summary>
+		/// The colour of the highest step of the scale not above the value; the lowest step's colour
+		/// below them all.
+		/// </summary>
+		private Color GetDisplayColor(double value)
+		{
+			List<double> steps = new List<double>(m_DisplayScale.Keys);
+			steps.Sort();
+			double step = steps[0];
+			foreach (double s in steps)
+			{
+				if (s <= value)
+				{
+					step = s;
+				}
+			}
+			return m_DisplayScale[step];
 		}
 	}
 }
