@@ -298,6 +298,74 @@ internal class StringConstants
 
 	public static string MANAGE_PANEL_SOLAR_MAP_TIME_TYPE_VALUE_LOCAL = "Local";
 
+	public static string MANAGE_PANEL_SOLAR_MAP_PATH1_LABEL = "Sun path 1";
+
+	public static string MANAGE_PANEL_SOLAR_MAP_PATH2_LABEL = "Sun path 2";
+
+	public static string MANAGE_PANEL_SOLAR_MAP_PATH3_LABEL = "Sun path 3";
+
+	public static string MANAGE_PANEL_SOLAR_MAP_PATH4_LABEL = "Sun path 4";
+
+	public static string MANAGE_PANEL_SOLAR_MAP_PATH5_LABEL = "Sun path 5";
+
+	public static string MANAGE_PANEL_CAMERA_EXPANDER_TITLE = "Camera";
+
+	public static string MANAGE_PANEL_CAMERA_VIEW_UP_PROPERTY_NAME = "Up";
+
+	public static string MANAGE_PANEL_CAMERA_VIEW_BY_NORMAL_PROPERTY_NAME = "By normal";
+
+	public static string MANAGE_PANEL_CAMERA_FORMAT_PNG_PROPERTY_NAME = "PNG";
+
+	public static string MANAGE_PANEL_CAMERA_FORMAT_SVG_PROPERTY_NAME = "SVG";
+
+	public static string MANAGE_PANEL_CAMERA_FORMAT_REFLECT_X_PROPERTY_NAME = "Reflect X";
+
+	public static string MANAGE_PANEL_CAMERA_CREATE_SUBSTRATE_PROPERTY_NAME = "Substrate";
+
+	public static string MANAGE_PANEL_CAMERA_SHOT_STYLE_PROPERTY_NAME = "Style";
+
+	public static string MANAGE_PANEL_CAMERA_SHOT_STYLE_PROPERTY_VALUE_DEFAULT = "Default";
+
+	public static string MANAGE_PANEL_CAMERA_SHOT_STYLE_PROPERTY_VALUE_DEFAULT_TOOLTIP = "Filled faces";
+
+	public static string MANAGE_PANEL_CAMERA_SHOT_STYLE_PROPERTY_VALUE_FRAME = "Frame";
+
+	public static string MANAGE_PANEL_CAMERA_SHOT_STYLE_PROPERTY_VALUE_FRAME_TOOLTIP = "Face edges only";
+
+	public static string MANAGE_PANEL_CAMERA_SHOT_STYLE_PROPERTY_VALUE_TRANSLUCENT = "Translucent";
+
+	public static string MANAGE_PANEL_CAMERA_SHOT_STYLE_PROPERTY_VALUE_TRANSLUCENT_TOOLTIP = "See-through faces";
+
+	public static string MANAGE_PANEL_CAMERA_OUTPUT_FOLDER_PROPERTY_NAME = "Output folder";
+
+	public static string MANAGE_PANEL_CAMERA_CHOOSE_OUTPUT_FOLDER_BUTTON_TITLE = "Browse...";
+
+	public static string MANAGE_PANEL_CAMERA_CHOOSE_OUTPUT_FOLDER_BUTTON_TOOLTIP = "Choose the output folder";
+
+	public static string MANAGE_PANEL_CAMERA_SHOT_CONTEXT_EXPANDER_TITLE = "Context";
+
+	public static string MANAGE_PANEL_SHOTPOINTS_EXPANDER_TITLE = "Shot points";
+
+	public static string MANAGE_PANEL_SHOTPOINTS_VISABILITY_CHECKBOX_TEXT = "Show shot points";
+
+	public static string MANAGE_PANEL_SHOTPOINTS_REMOVE_BUTTON_TOOLTIP = "Remove the view's shot points";
+
+	public static string MANAGE_PANEL_SHOTPOINTS_SET_SHOTPOINT_BUTTON_TOOLTIP = "Set a shot point on a face";
+
+	public static string MANAGE_PANEL_SHOTPOINTS_SET_MANY_SHOTPOINTS_BUTTON_TOOLTIP = "Set shot points until Esc";
+
+	public static string MANAGE_PANEL_SHOT_EXPANDER_TITLE = "Shots";
+
+	public static string MANAGE_PANEL_SHOT_STATUS_LABEL_PREFIX = "Status";
+
+	public static string MANAGE_PANEL_SHOT_LAST_SHOT_BUTTON_TITLE = "Shot of the last shot point";
+
+	public static string MANAGE_PANEL_SHOT_ALL_SHOTS_BUTTON_TITLE = "Choose shot points to shoot";
+
+	public static string MANAGE_PANEL_SHOT_NEW_SHOTS_BUTTON_TITLE = "Shots of new shot points";
+
+	public static string MANAGE_PANEL_SHOT_VIEW_SHOTS_BUTTON_TITLE = "View shots";
+
 	public StringConstants()
 	{
 	}

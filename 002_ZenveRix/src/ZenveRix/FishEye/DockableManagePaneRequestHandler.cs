@@ -4,7 +4,6 @@ using System.Linq;
 using Autodesk.Revit;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Autodesk.Revit.DB.Architecture;
 using System.Threading;
 using ZenveRix.Utils;
 using System.Collections;
@@ -40,7 +39,7 @@ namespace ZenveRix.FishEye {
       m_Parent2=parent;
     }
     /// <summary>
-    /// Stays null in the code shown, so MakeShots skips all work while it is null.
+    /// Set by MakeScene; MakeShots skips all work while it is null.
     /// </summary>
     private unsafe SnapshotLib.Scene.Scene3D* scene_ = (SnapshotLib.Scene.Scene3D*)0;
     /// <summary>
@@ -458,7 +457,7 @@ namespace ZenveRix.FishEye {
         shotCreator.OutputFolder=m_Parent2.GetOutputFolder();
         shotCreator.ShotStyle=m_Parent2.GetShotStyle();
         shotCreator.CreateLayout=m_Parent2.NeedCreateSubstrate();
-        shotCreator.SunMap=m_Parent2.GetSunMapSettings();
+        shotCreator.SunMap=m_Parent2.GetSettings();
         // With the project location the sun map is labelled with the site place name; otherwise it
         // gets a fixed custom label.
         if (m_Parent2.GetLocationType()==0) {

@@ -651,7 +651,7 @@ namespace ObvaTix.Revit.FishEye
       // of the grid.
       var stackPanel = Alviria.Revit.Utils.ManagePanelUtils.CreateTextboxWithButton(contextImageFileTextbox_, contextImageFileButton_);
       var propertyName = StringConstants.MANAGE_PANEL_CAMERA_FORMAT_REFLECT_X_PROPERTY_NAME;
-      Alviria.Revit.Utils.ManagePanelUtils.AddPropertyToGrid(contextGrid_, propertyName, stackPanel);
+      Module1.AddPropertyToGrid(contextGrid_, propertyName, stackPanel);
 
       contextPanel_.Children.Add(contextGrid_);
       contextButtonsGrid_ = new Grid();
