@@ -24,6 +24,8 @@ namespace Autodesk.Revit.DB
         public static bool operator !=(ElementId a, ElementId b) => !(a == b);
     }
 
+    public class ElementSet { }
+
     public class Color
     {
         public Color(byte red, byte green, byte blue) { Red = red; Green = green; Blue = blue; }

@@ -4,6 +4,19 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 
+namespace Autodesk.Revit.Attributes
+{
+    public enum TransactionMode { Manual, ReadOnly }
+
+    /// <summary>Revit runs an external command only when its class carries this.</summary>
+    [AttributeUsage(AttributeTargets.Class)]
+    public class TransactionAttribute : Attribute
+    {
+        public TransactionAttribute(TransactionMode mode) { Mode = mode; }
+        public TransactionMode Mode { get; }
+    }
+}
+
 namespace Autodesk.Revit.Exceptions
 {
     public class OperationCanceledException : System.OperationCanceledException
@@ -68,8 +81,6 @@ namespace Autodesk.Revit.UI
     {
         public UIApplication Application { get; set; }
     }
-
-    public class ElementSet { }
 
     public interface IExternalCommand
     {
