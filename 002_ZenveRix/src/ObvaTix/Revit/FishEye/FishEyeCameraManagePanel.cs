@@ -728,6 +728,7 @@ namespace ObvaTix.Revit.FishEye
       // 0 is true time and 1 is average time, as returned by GetTimeType.
       timeTypeCombobox_.SelectedIndex = 0;
       timeTypeCombobox_.Background = System.Windows.Media.Brushes.White;
+      Module1.AddPropertyToGrid(solarMapGrid_, StringConstants.MANAGE_PANEL_SOLAR_MAP_TIME_TYPE_PROPERTY_NAME, timeTypeCombobox_);
 
       // Sun path dates
       dataPicker1_ = new DatePicker();
