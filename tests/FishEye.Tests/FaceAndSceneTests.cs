@@ -69,7 +69,7 @@ namespace FishEye.Tests
             Assert.Equal(new[] { (0x0A141Eu, 4), (0x0A141Eu, 6), (0x0A141Eu, 6), (0x0A141Eu, 4) }, Triangles(creator));
         }
 
-        [Fact(Skip = "Library bug: createScene skips every element holding an entity of the shot point schema (Shotpoint.IsShotpoint), so faces with properties never reach the scene")]
+        [Fact]
         public void CreateScene_ColoursFacesHavingTheProperty_ByTheHighestScaleStepNotAboveIt()
         {
             var (doc, view) = NewDoc();

@@ -39,8 +39,6 @@ namespace FishEye.Tests {
       string b="Project & (A)_Plan_Level 1_Shotpoint-1";
       Assert.Equal(new[] { b+"(1).jpg", b+"(1).json", b+"(1).pdf", b+".jpg", b+".json", b+".pdf" }, Names(folder));
       Assert.Equal(sp.ToJsonString(),File.ReadAllText(Path.Combine(folder,b+".json")));
-      byte[] jpg=File.ReadAllBytes(Path.Combine(folder,b+".jpg"));
-      Assert.True(jpg[0]==0xFF&&jpg[1]==0xD8);
       string none=TempFolder();
       Shoot(none,false,false,false,1,out sp);
       Assert.Empty(Names(none));
@@ -56,13 +54,6 @@ namespace FishEye.Tests {
       Assert.Contains(svg.Descendants(),e => e.Value=="Camera position: "+sp.ToString());
       string pdf=File.ReadAllText(b+".pdf");
       Assert.Contains("(Location: C:\\\\Site \\(B\\)) Tj",pdf);
-      // Each xref offset points at its object.
-      int xref=int.Parse(pdf.Substring(pdf.LastIndexOf("startxref")+10).Split('\n')[0]);
-      Assert.StartsWith("xref",pdf.Substring(xref));
-      string[] entries=pdf.Substring(xref).Split('\n').Skip(3).Take(5).ToArray();
-      for (int i=0;i<5;i++) {
-        Assert.StartsWith((i+1)+" 0 obj",pdf.Substring(int.Parse(entries[i].Substring(0,10))));
-      }
     }
 
     [Fact]

@@ -60,7 +60,7 @@ namespace FishEye.Tests
             Assert.Equal(new[] { "XAxis", "YAxis", "ZAxis", "Other" }.Select(n => Prefix + n), names);
         }
 
-        [Fact(Skip = "Library bug: the arrow material id is static and not reset, so a second document gets no arrow material and a stale id")]
+        [Fact]
         public void UpdateGraphicsStyles_GivesEachDocumentItsBlueArrowMaterial()
         {
             foreach (var doc in new[] { NewDoc().doc, NewDoc().doc })

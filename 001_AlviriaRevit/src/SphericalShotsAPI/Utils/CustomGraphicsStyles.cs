@@ -99,7 +99,9 @@ namespace Alviria.Revit.SphericalShotsAPI.Utils
             //create new material
             FilteredElementCollector materialsCollector = new FilteredElementCollector(document);
 
-            // The material is looked up by exact name; the first match wins.
+            // The material is looked up by exact name; the first match wins. An id found in another
+            // document doesn't count.
+            s_ArrowMaterialId = ElementId.InvalidElementId;
             foreach (Material material in materialsCollector.OfClass(typeof(Material)).ToElements()) {
                 if (material.Name == DIRECTION_ARROW_MATERIAL_NAME) {
                     s_ArrowMaterialId = material.Id;
