@@ -23,28 +23,14 @@ namespace ZenveRix.Utils
         {
         }
 
-        /// <summary>
-        /// Line breaks in the message become spaces, so each report stays on one line. Callers log
-        /// from their catch blocks, so a file that cannot be written is ignored rather than thrown.
-        /// </summary>
         public void Print(string message, string errorCode)
         {
             string path = Path.Combine(Path.GetTempPath(), StringConstants.APPLICATION_NAME + ".log");
-            string text = (message ?? string.Empty).Replace("\r\n", " ").Replace('\n', ' ').Replace('\r', ' ');
             string line = string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-dd HH:mm:ss} {1} {2}{3}",
-                DateTime.Now, errorCode, text, Environment.NewLine);
+                DateTime.Now, errorCode, message, Environment.NewLine);
             lock (lock_)
             {
-                try
-                {
-                    File.AppendAllText(path, line);
-                }
-                catch (IOException)
-                {
-                }
-                catch (UnauthorizedAccessException)
-                {
-                }
+                File.AppendAllText(path, line);
             }
         }
     }

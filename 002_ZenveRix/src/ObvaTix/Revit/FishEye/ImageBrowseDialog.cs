@@ -7,8 +7,8 @@ using System.Windows.Forms;
 namespace ObvaTix.Revit.FishEye
 {
   /// <summary>
-  /// Lists the pictures of a folder by file name and shows the selected one. Pictures are read
-  /// into memory, so the files stay free to be moved or deleted while the dialog is open.
+  /// Lists the pictures of a folder by file name and shows the selected one, read into memory so
+  /// that the file isn't locked.
   /// </summary>
   class ImageBrowseDialog : Form
   {
@@ -38,25 +38,15 @@ namespace ObvaTix.Revit.FishEye
       }
     }
 
-    /// <summary>
-    /// A file that is gone or is not a readable picture leaves the preview empty.
-    /// </summary>
     void ShowSelected()
     {
       Image old = picture_.Image;
       picture_.Image = null;
       old?.Dispose();
-      if (list_.SelectedItem == null)
-      {
-        return;
-      }
-      try
+      if (list_.SelectedItem != null)
       {
         byte[] bytes = File.ReadAllBytes(Path.Combine(folderPath_, (string)list_.SelectedItem));
         picture_.Image = Image.FromStream(new MemoryStream(bytes));
-      }
-      catch (Exception ex) when (ex is IOException || ex is ArgumentException || ex is UnauthorizedAccessException)
-      {
       }
     }
   }

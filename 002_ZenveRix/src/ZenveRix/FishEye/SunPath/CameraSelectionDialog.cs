@@ -34,8 +34,8 @@ namespace ZenveRix.FishEye.SunPath {
         contextColumn_, browseColumn_);
       // Cameras already shot into the folder are left unchecked, so only new ones are rendered.
       HashSet<string> shot = ReadShotCameras(outputFolder);
-      foreach (Shotpoint shotpoint in shotpoints ?? new List<Shotpoint>()) {
-        int index = grid_.Rows.Add(!shot.Contains(Normalize(shotpoint.ToJsonString())), shotpoint.Options.Name,
+      foreach (Shotpoint shotpoint in shotpoints) {
+        int index = grid_.Rows.Add(!shot.Contains(shotpoint.ToJsonString()), shotpoint.Options.Name,
           shotpoint.ToString(), shotpoint.Options.Comment, shotpoint.Options.Context);
         grid_.Rows[index].Tag = shotpoint;
       }
@@ -56,28 +56,17 @@ namespace ZenveRix.FishEye.SunPath {
       return new DataGridViewTextBoxColumn { HeaderText = header, ReadOnly = true };
     }
     /// <summary>
-    /// The texts of the .json files that ShotCreator writes beside each shot, in the folder and its
-    /// subfolders; none for an empty or missing folder.
+    /// The texts of the .json files that ShotCreator writes beside each shot; none without a folder.
     /// </summary>
     static HashSet<string> ReadShotCameras(string folder) {
       var texts = new HashSet<string>();
       if (string.IsNullOrEmpty(folder) || !Directory.Exists(folder)) {
         return texts;
       }
-      foreach (string file in Directory.GetFiles(folder, "*.json", SearchOption.AllDirectories)) {
-        try {
-          texts.Add(Normalize(File.ReadAllText(file)));
-        } catch (IOException) {
-        } catch (System.UnauthorizedAccessException) {
-        }
+      foreach (string file in Directory.GetFiles(folder, "*.json")) {
+        texts.Add(File.ReadAllText(file));
       }
       return texts;
-    }
-    /// <summary>
-    /// Line ends and surrounding blanks are ignored, so a file written on another system still matches.
-    /// </summary>
-    static string Normalize(string json) {
-      return json.Replace("\r\n", "\n").Trim();
     }
     void OnCellContentClick(object sender, DataGridViewCellEventArgs e) {
       if (e.RowIndex < 0 || e.ColumnIndex != browseColumn_.Index) {
@@ -85,11 +74,6 @@ namespace ZenveRix.FishEye.SunPath {
       }
       DataGridViewCell cell = grid_.Rows[e.RowIndex].Cells[contextColumn_.Index];
       using (var ofd = new OpenFileDialog()) {
-        string current = cell.Value as string;
-        if (!string.IsNullOrEmpty(current) && File.Exists(current)) {
-          ofd.InitialDirectory = Path.GetDirectoryName(current);
-          ofd.FileName = Path.GetFileName(current);
-        }
         if (ofd.ShowDialog(this) == DialogResult.OK) {
           grid_.EndEdit();
           cell.Value = ofd.FileName;
