@@ -20,10 +20,10 @@ namespace Autodesk.Revit.DB
         public XYZ Subtract(XYZ o) => new XYZ(X - o.X, Y - o.Y, Z - o.Z);
         public XYZ Multiply(double k) => new XYZ(X * k, Y * k, Z * k);
         public XYZ Negate() => Multiply(-1);
-        public double DotProduct(XYZ o) => X * o.X + Y * o.Y + Z * o.Z;
+        internal double DotProduct(XYZ o) => X * o.X + Y * o.Y + Z * o.Z;
         public XYZ CrossProduct(XYZ o) => new XYZ(Y * o.Z - Z * o.Y, Z * o.X - X * o.Z, X * o.Y - Y * o.X);
-        public double GetLength() => Math.Sqrt(DotProduct(this));
-        public double DistanceTo(XYZ o) => Subtract(o).GetLength();
+        internal double GetLength() => Math.Sqrt(DotProduct(this));
+        internal double DistanceTo(XYZ o) => Subtract(o).GetLength();
         public XYZ Normalize() { var l = GetLength(); return l == 0 ? this : Multiply(1 / l); }
         public double AngleTo(XYZ o) => Math.Acos(Math.Max(-1, Math.Min(1, Normalize().DotProduct(o.Normalize()))));
         public static XYZ operator *(XYZ p, double k) => p.Multiply(k);

@@ -56,8 +56,6 @@ namespace SnapshotLib.Geometry
         int m_Count, m_Capacity;
         public static Points3d* create() => NativeArray.Create<Points3d>();
         public int add(double x, double y, double z) => NativeArray.Append(ref m_Items, ref m_Count, ref m_Capacity, new Point3d { X = x, Y = y, Z = z });
-        public int Count => m_Count;
-        public Point3d get(int index) => m_Items[index];
     }
 }
 
