@@ -112,13 +112,15 @@ namespace Alviria.Revit.SphericalShotsAPI
         }
 
         /// <summary>
-        /// This only tests that the shotpoint entity is present. Unlike Init, it does not check
-        /// that the parent view still exists.
+        /// This only tests that the shotpoint entity is present with the "type" that Build stores,
+        /// since face properties share its schema. Unlike Init, it does not check that the parent
+        /// view still exists.
         /// </summary>
         public static bool IsShotpoint(DirectShape element)
         {
             var shotpointEntity = element.GetEntity(EntitySchemaManager.Instance.ShotpointEntitySchema);
-            if (shotpointEntity != null && shotpointEntity.IsValid())
+            if (shotpointEntity != null && shotpointEntity.IsValid()
+                && shotpointEntity.Get<IDictionary<string, string>>("StringProperties").TryGetValue("type", out var type) && type == "shotpoint")
             {
                 return true;
             }

@@ -673,9 +673,7 @@ namespace Alviria.Revit.SphericalShotsAPI
 			FilteredElementCollector collector = new FilteredElementCollector(document, view.Id);
 			foreach (Element element in collector.ToElements())
 			{
-				// Markers are told by the type that Build stores: face properties share their schema.
-				Entity entity = element.GetEntity(Alviria.Revit.ExtensibleStorage.EntitySchemaManager.Instance.ShotpointEntitySchema);
-				if (entity.IsValid() && entity.Get<IDictionary<string, string>>("StringProperties").TryGetValue("type", out string type) && type == "shotpoint")
+				if (element is DirectShape shape && Shotpoint.IsShotpoint(shape))
 				{
 					continue;
 				}
