@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using Alviria.Revit.ExtensibleStorage;
 using Alviria.Revit.SphericalShotsAPI;
 using Autodesk.Revit.DB;
 using Newtonsoft.Json.Linq;
@@ -68,6 +70,15 @@ namespace FishEye.Tests
 
             Assert.False(Shotpoint.IsShotpoint(plain));
             Assert.Null(Shotpoint.Init(plain));
+
+            var other = Marker(view).Element;
+            Tx(doc, () =>
+            {
+                var entity = other.GetEntity(EntitySchemaManager.Instance.ShotpointEntitySchema);
+                entity.Set<IDictionary<string, int>>("IntProperties", new Dictionary<string, int> { { "parent", plain.Id.IntegerValue } });
+                other.SetEntity(entity);
+            });
+            Assert.Null(Shotpoint.Init(other));
 
             Tx(doc, () => doc.Delete(new[] { view.Id }));
             Assert.True(Shotpoint.IsShotpoint(marker.Element));

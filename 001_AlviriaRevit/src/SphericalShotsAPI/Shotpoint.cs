@@ -61,8 +61,8 @@ namespace Alviria.Revit.SphericalShotsAPI
                 {
                     var parentId = new ElementId(intShotpointProperties["parent"]);
                     // The stored parent id may now point at a deleted element or at something
-                    // other than a View. A deleted element is caught by the validity check below.
-                    options.View = (View)element.Document.GetElement(parentId);
+                    // other than a View. Either leaves View null, which the check below catches.
+                    options.View = element.Document.GetElement(parentId) as View;
                 }
 
                 // Doubles must be read with the same unit (Custom) they were written with in
