@@ -19,7 +19,8 @@ namespace Autodesk.Revit.Attributes
 
 namespace Autodesk.Revit.Exceptions
 {
-    public class OperationCanceledException : System.OperationCanceledException
+    /// <summary>Revit's own cancel exception, an ApplicationException: it is no System.OperationCanceledException.</summary>
+    public class OperationCanceledException : System.ApplicationException
     {
         public OperationCanceledException(string message) : base(message) { }
     }

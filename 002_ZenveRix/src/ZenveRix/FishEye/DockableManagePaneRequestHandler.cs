@@ -256,7 +256,7 @@ namespace ZenveRix.FishEye {
         Selection selection=uiapp.ActiveUIDocument.Selection;
         string prompt="Choose point for more details";
         reference=selection.PickObject(ObjectType.Face,prompt);
-      }catch(System.OperationCanceledException ex){
+      }catch(Autodesk.Revit.Exceptions.OperationCanceledException ex){
         if (single) {
           return;
         }

@@ -977,6 +977,7 @@ namespace ObvaTix.Revit.FishEye
       {
         cameraOutputFolderTextbox_.Text = fdb.SelectedPath;
       }
+      fdb.Dispose();
       GC.KeepAlive(this);
     }
     #endregion
