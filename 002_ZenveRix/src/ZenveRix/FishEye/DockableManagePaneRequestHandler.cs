@@ -124,11 +124,12 @@ namespace ZenveRix.FishEye {
             // Without a valid output folder the scene is not built; cancelling the folder dialog
             // abandons the request.
             if(!Directory.Exists(m_Parent2.GetOutputFolder())) {
-              var psd = new System.Windows.Forms.FolderBrowserDialog();
-              if (psd.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
-                m_Parent2.SetOutputFolder(psd.SelectedPath);
-              } else {
-                break;
+              using (var psd = new System.Windows.Forms.FolderBrowserDialog()) {
+                if (psd.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
+                  m_Parent2.SetOutputFolder(psd.SelectedPath);
+                } else {
+                  break;
+                }
               }
             }
             try {
