@@ -63,12 +63,10 @@ namespace ZenveRix.FishEye {
         return;
       }
       if (uiapp.ActiveUIDocument==null) {
-        System.GC.KeepAlive(this);
         return;
       }
       if (uiapp.ActiveUIDocument.Document==null)
       {
-        System.GC.KeepAlive(this);
         return;
       }
         Autodesk.Revit.DB.Document doc=uiapp.ActiveUIDocument.Document;
@@ -245,7 +243,6 @@ namespace ZenveRix.FishEye {
         Console.Write("");
       }
       transaction.Commit();
-      System.GC.KeepAlive(this);
     }
     /// <summary>
     /// With single set, all of the view's shot points are removed only after a successful pick, so
@@ -284,7 +281,6 @@ namespace ZenveRix.FishEye {
           }
         }
       }
-      System.GC.KeepAlive(this);
     }
     private void ClearShotpoints(UIApplication uiapp) {
       Autodesk.Revit.DB.Document doc=uiapp.ActiveUIDocument.Document;
@@ -301,7 +297,6 @@ namespace ZenveRix.FishEye {
         ShotpointsManager.Instance.DeleteShotpoints(doc,shotpoints);
       }
       transaction.Commit();
-      System.GC.KeepAlive(this);
     }
     private void OpenCameraSelectionDialog(UIApplication uiapp, bool onlyNewShots) {
       List<Shotpoint> camerasContext=null;
@@ -345,7 +340,6 @@ namespace ZenveRix.FishEye {
             if (psd.ShowDialog()==System.Windows.Forms.DialogResult.OK) {
               m_Parent2.SetOutputFolder(psd.SelectedPath);
             } else {
-              System.GC.KeepAlive(this);
               return;
             }
           }
@@ -378,7 +372,6 @@ namespace ZenveRix.FishEye {
             m_Parent2.BlockButtons(false);
           }
         }
-      System.GC.KeepAlive(this);
     }
     /// <summary>
     /// Collects only the shot points whose state would actually change, so a no-op request opens no
@@ -425,7 +418,6 @@ namespace ZenveRix.FishEye {
         }
         transaction.Commit();
       }
-      System.GC.KeepAlive(this);
     }
     /// <summary>
     /// Gathers settings on the Revit thread, then renders on a worker thread so the Revit UI is not
@@ -480,7 +472,6 @@ namespace ZenveRix.FishEye {
         Thread thread=new Thread(new ParameterizedThreadStart(MakeShots));
         thread.Start(args);
       }
-      System.GC.KeepAlive(this);
     }
   }
 }

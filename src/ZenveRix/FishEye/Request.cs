@@ -1,4 +1,3 @@
-using System;
 using System.Threading;
 namespace ZenveRix.FishEye {
   /// <summary>
@@ -9,9 +8,7 @@ namespace ZenveRix.FishEye {
     public RequestId Take(){
       // Reads and resets to zero in one atomic step, so a request is handled at most once even if
       // the UI posts another at the same moment.
-      int res=Interlocked.Exchange(ref m_Request,0);
-      GC.KeepAlive(this);
-      return (RequestId)res;
+      return (RequestId)Interlocked.Exchange(ref m_Request,0);
     }
     public void Make(RequestId request){
       Interlocked.Exchange(ref m_Request,(int)(request));

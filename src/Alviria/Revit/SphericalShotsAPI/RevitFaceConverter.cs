@@ -148,7 +148,6 @@ namespace Alviria.Revit.SphericalShotsAPI
             }
             catch (Exception) {
             }
-            GC.KeepAlive(this);
         }
 
         public Dictionary<int, List<int>> getFaces() { return m_Faces; }
@@ -165,13 +164,11 @@ namespace Alviria.Revit.SphericalShotsAPI
                 foreach (Curve curve in curveLoop) {
 
                     if(curve.Intersect(line) == SetComparisonResult.Subset) {
-                        GC.KeepAlive(this);
                         return true;
                     }
 
                 }
             }
-            GC.KeepAlive(this);
             return false;
         }
     }

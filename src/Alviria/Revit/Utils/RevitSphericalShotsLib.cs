@@ -78,7 +78,6 @@ namespace msclr.interop
 		private unsafe void Release()
 		{
 			Module1.DeleteNativeBuffer((void*)_ptr);
-			GC.KeepAlive(this);
 		}
 
 		[HandleProcessCorruptedStateExceptions]
@@ -87,7 +86,6 @@ namespace msclr.interop
 			if (disposing)
 			{
 				Module1.DeleteNativeBuffer((void*)_ptr);
-				GC.KeepAlive(this);
 				return;
 			}
 			Release();
@@ -99,7 +97,6 @@ namespace msclr.interop
 			// being released a second time.
 			Dispose(true);
 			GC.SuppressFinalize(this);
-			GC.KeepAlive(this);
 		}
 	}
 	internal class UnicodeStringHandle : context_node_base, IDisposable
@@ -115,7 +112,6 @@ namespace msclr.interop
 			nint hGlobalUni = Marshal.StringToHGlobalUni(_from_object);
 			_ip = hGlobalUni;
 			*_to_object = (char*)((IntPtr)_ip).ToPointer();
-			GC.KeepAlive(this);
 		}
 
 		private void Release()
@@ -126,7 +122,6 @@ namespace msclr.interop
 			{
 				Marshal.FreeHGlobal(_ip);
 			}
-			GC.KeepAlive(this);
 		}
 
 		[HandleProcessCorruptedStateExceptions]
@@ -146,7 +141,6 @@ namespace msclr.interop
 			// being released a second time.
 			Dispose(true);
 			GC.SuppressFinalize(this);
-			GC.KeepAlive(this);
 		}
 	}
 	/// <summary>
@@ -174,7 +168,6 @@ namespace msclr.interop
 					((IDisposable)item).Dispose();
 				}
 			}
-			GC.KeepAlive(this);
 		}
 
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
@@ -189,7 +182,6 @@ namespace msclr.interop
 		{
 			Dispose(true);
 			GC.SuppressFinalize(this);
-			GC.KeepAlive(this);
 		}
 	}
 }
@@ -468,9 +460,7 @@ namespace Alviria.Revit.ExtensibleStorage
 				ForgeTypeId custom = SpecTypeId.Custom;
 				fieldBuilder.SetSpec(custom);
 				m_ShotpointEntitySchema = schemaBuilder.Finish();
-				GC.KeepAlive(this);
 			}
-			GC.KeepAlive(this);
 		}
 	}
 }

@@ -57,7 +57,6 @@ namespace ObvaTix.Revit.FishEye
       // The request must be stored before Raise, so the handler reads this id when Revit runs it.
       externalEventHandler_.Request.Make(request);
       externalEvent_.Raise();
-      GC.KeepAlive(this);
     }
 
     /// <summary>
@@ -194,18 +193,15 @@ namespace ObvaTix.Revit.FishEye
       // The bar runs from 0 to 100, so the caller passes a percentage. For example, 3 of 12 points
       // done is 25.
       m_ShotPointsProgressBar.Value = val;
-      GC.KeepAlive(this);
     }
     public void SetStatusLabel(string val)
     {
 
       progressStatusLabel_.Content = val;
-      GC.KeepAlive(this);
     }
     public void SetOutputFolder(string val)
     {
       cameraOutputFolderTextbox_.Text = val;
-      GC.KeepAlive(this);
     }
     /// <summary>
     /// Only the four shot buttons are switched. The shot-point and folder buttons stay usable while
@@ -217,7 +213,6 @@ namespace ObvaTix.Revit.FishEye
       allShotsButton_.IsEnabled = !isBlocked;
       newShotsButton_.IsEnabled = !isBlocked;
       viewShotsButton_.IsEnabled = !isBlocked;
-      GC.KeepAlive(this);
     }
     /// <summary>
     /// Dispatcher.Invoke is synchronous, so the calling thread waits until the UI thread has
@@ -226,7 +221,6 @@ namespace ObvaTix.Revit.FishEye
     public void SetProgressBarValueFromOutside(double value)
     {
       m_ShotPointsProgressBar.Dispatcher.Invoke(new Action<double>(SetProgressBarValue), value);
-      GC.KeepAlive(this);
     }
     /// <summary>
     /// Uses the progress bar's dispatcher. It is the same UI thread as the panel's own dispatcher.
@@ -234,51 +228,37 @@ namespace ObvaTix.Revit.FishEye
     public void SetStatusLabelFromOutside(string value)
     {
       m_ShotPointsProgressBar.Dispatcher.Invoke(new Action<string>(SetStatusLabel), value);
-      GC.KeepAlive(this);
     }
     public void BlockButtonsFromOutside(bool value)
     {
       this.Dispatcher.Invoke(new Action<bool>(BlockButtons), value);
-      GC.KeepAlive(this);
     }
     /// <summary>
     /// IsChecked.Value throws if the check box is in the indeterminate (null) state.
     /// </summary>
     public bool NeedReflectX()
     {
-      bool result = cameraReflectionXCheckbox_.IsChecked.Value;
-      GC.KeepAlive(this);
-      return result;
+      return cameraReflectionXCheckbox_.IsChecked.Value;
     }
     public bool NeedReflectY()
     {
-      bool result = cameraReflectionYCheckbox_.IsChecked.Value;
-      GC.KeepAlive(this);
-      return result;
+      return cameraReflectionYCheckbox_.IsChecked.Value;
     }
     public bool NeedExportPDF()
     {
-      bool result = cameraFormatPdfCheckbox_.IsChecked.Value;
-      GC.KeepAlive(this);
-      return result;
+      return cameraFormatPdfCheckbox_.IsChecked.Value;
     }
     public bool NeedExportPNG()
     {
-      bool result = cameraFormatPngCheckbox_.IsChecked.Value;
-      GC.KeepAlive(this);
-      return result;
+      return cameraFormatPngCheckbox_.IsChecked.Value;
     }
     public bool NeedExportSVG()
     {
-      bool result = cameraFormatSvgCheckbox_.IsChecked.Value;
-      GC.KeepAlive(this);
-      return result;
+      return cameraFormatSvgCheckbox_.IsChecked.Value;
     }
     public bool NeedCreateSubstrate()
     {
-      bool result = createSubstrateCheckbox_.IsChecked.Value;
-      GC.KeepAlive(this);
-      return result;
+      return createSubstrateCheckbox_.IsChecked.Value;
     }
     /// <summary>
     /// The index follows the order of items added in InitializeCameraPanel: 0 default, 1 frame, 2
@@ -286,9 +266,7 @@ namespace ObvaTix.Revit.FishEye
     /// </summary>
     public int GetShotStyle()
     {
-      int result = shotStyle_.SelectedIndex;
-      GC.KeepAlive(this);
-      return result;
+      return shotStyle_.SelectedIndex;
     }
     /// <summary>
     /// 0 is the "up" view and 1 is "by normal", following the order of items added to the combo
@@ -296,15 +274,11 @@ namespace ObvaTix.Revit.FishEye
     /// </summary>
     public int GetCameraDirection()
     {
-      int result = cameraViewCombobox_.SelectedIndex;
-      GC.KeepAlive(this);
-      return result;
+      return cameraViewCombobox_.SelectedIndex;
     }
     public string GetOutputFolder()
     {
-      string result = cameraOutputFolderTextbox_.Text;
-      GC.KeepAlive(this);
-      return result;
+      return cameraOutputFolderTextbox_.Text;
     }
     /// <summary>
     /// The settings object is built from this panel, so it reads the controls' state at the time of
@@ -446,7 +420,6 @@ namespace ObvaTix.Revit.FishEye
       cameraExpander_.Children.Add(cameraPanel_);
 
       mainPanel_.Children.Add(cameraExpander_);
-      GC.KeepAlive(this);
     }
 
 
@@ -523,8 +496,6 @@ namespace ObvaTix.Revit.FishEye
       shotPointsPanel_.Children.Add(shotPointsButtonsGrid_);
       shotPointsExpander_.Children.Add(shotPointsPanel_);
       mainPanel_.Children.Add(shotPointsExpander_);
-
-      GC.KeepAlive(this);
     }
 
     void InitializeShotPanel()
@@ -620,8 +591,6 @@ namespace ObvaTix.Revit.FishEye
       shotPanel_.Children.Add(shotButtonsGrid_);
       shotExpander_.Children.Add(shotPanel_);
       mainPanel_.Children.Add(shotExpander_);
-
-      GC.KeepAlive(this);
     }
 
     void InitializeContextPanel()
@@ -678,8 +647,6 @@ namespace ObvaTix.Revit.FishEye
 
       contextExpander_.Children.Add(contextPanel_);
       mainPanel_.Children.Add(contextExpander_);
-
-      GC.KeepAlive(this);
     }
     #endregion
 
@@ -768,8 +735,6 @@ namespace ObvaTix.Revit.FishEye
       solarMapPanel_.Children.Add(solarMapGrid_);
       solarMapExpander_.Children.Add(solarMapPanel_);
       mainPanel_.Children.Add(solarMapExpander_);
-
-      GC.KeepAlive(this);
     }
     /// <summary>
     /// Returns the DateTime boxed, or null when the user has cleared the picker. Callers must check
@@ -796,15 +761,11 @@ namespace ObvaTix.Revit.FishEye
     }
     public int GetLocationType()
     {
-      int result = locationCombobox_.SelectedIndex;
-      GC.KeepAlive(this);
-      return result;
+      return locationCombobox_.SelectedIndex;
     }
     public int GetTimeType()
     {
-      int result = timeTypeCombobox_.SelectedIndex;
-      GC.KeepAlive(this);
-      return result;
+      return timeTypeCombobox_.SelectedIndex;
     }
     /// <summary>
     /// Parses with en-US so a dot is read as the decimal point on any system culture. Empty or
@@ -813,16 +774,12 @@ namespace ObvaTix.Revit.FishEye
     public double GetLatitude()
     {
       CultureInfo culInfo = CultureInfo.CreateSpecificCulture("en-US");
-      double result = double.Parse(latitudePropertyTextbox_.Text, NumberStyles.Float, culInfo);
-      GC.KeepAlive(this);
-      return result;
+      return double.Parse(latitudePropertyTextbox_.Text, NumberStyles.Float, culInfo);
     }
     public double GetLongitude()
     {
       CultureInfo culInfo = CultureInfo.CreateSpecificCulture("en-US");
-      double result = double.Parse(longitudePropertyTextbox_.Text, NumberStyles.Float, culInfo);
-      GC.KeepAlive(this);
-      return result;
+      return double.Parse(longitudePropertyTextbox_.Text, NumberStyles.Float, culInfo);
     }
     public System.ValueType GetPath1DateTime()
     {
@@ -861,8 +818,6 @@ namespace ObvaTix.Revit.FishEye
         latitudePropertyTextbox_.IsEnabled = true;
         longitudePropertyTextbox_.IsEnabled = true;
       }
-
-      GC.KeepAlive(this);
     }
     private void OnLocationCBX_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
     {
@@ -886,8 +841,6 @@ namespace ObvaTix.Revit.FishEye
       //Fix with dot if first typed text
       if (e.Text == "." && ((System.Windows.Controls.TextBox)sender).Text.Length == 0)
         e.Handled = true;
-
-      GC.KeepAlive(this);
     }
     #endregion
 
@@ -902,9 +855,7 @@ namespace ObvaTix.Revit.FishEye
 
       if (shotpointsVisabilityCheckbox_.IsChecked != null)
       {
-        bool result = (bool)shotpointsVisabilityCheckbox_.IsChecked;
-        GC.KeepAlive(this);
-        return result;
+        return (bool)shotpointsVisabilityCheckbox_.IsChecked;
       }
 
       return false;
@@ -978,7 +929,6 @@ namespace ObvaTix.Revit.FishEye
         cameraOutputFolderTextbox_.Text = fdb.SelectedPath;
       }
       fdb.Dispose();
-      GC.KeepAlive(this);
     }
     #endregion
   }
