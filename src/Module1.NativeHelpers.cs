@@ -6,11 +6,6 @@ using System.Runtime.InteropServices;
 /// </summary>
 internal partial class Module1
 {
-    public static double abs(double value)
-    {
-        return Math.Abs(value);
-    }
-
     public static unsafe void DeleteNativeBuffer(void* buffer)
     {
         Marshal.FreeHGlobal((IntPtr)buffer);

@@ -20,12 +20,6 @@ namespace Alviria.Revit.SphericalShotsAPI
                 m_Document = document;
                 m_GeometryConverter = geometryConverter;
 
-                m_Faces = null;
-                m_Regions = null;
-                m_RegionsExcludedEdges = null;
-                m_Materials = null;
-                m_Properties = null;
-
                 m_Faces = new Dictionary<int, List<int>>();
                 m_Regions = new Dictionary<int, List<AdvancedXYZ>>();
 
@@ -60,10 +54,10 @@ namespace Alviria.Revit.SphericalShotsAPI
 
                 m_GeometryConverter.addMaterialId(materialId);
 
-                for (ulong i = 0; i < (ulong)(mesh.NumTriangles); i++) {
+                for (int i = 0; i < mesh.NumTriangles; i++) {
 
                     int new_region_id = m_Regions.Count + 1;
-                    MeshTriangle triangle = mesh.get_Triangle((int)i);
+                    MeshTriangle triangle = mesh.get_Triangle(i);
 
                     // Vertices are stored in reverse order (2, 1, 0), which flips the triangle's
                     // winding relative to the mesh.
@@ -100,8 +94,6 @@ namespace Alviria.Revit.SphericalShotsAPI
                     bool edge2Finded = false;
                     bool edge3Finded = false;
 
-                    int edgeNumber = 0;
-
                     foreach (CurveLoop curveLoop in revitFace.GetEdgesAsCurveLoops()) {
 
                         foreach (Curve curve in curveLoop) {
@@ -109,22 +101,19 @@ namespace Alviria.Revit.SphericalShotsAPI
 
                             // An edge counts as lying on the face outline when both of its end
                             // points are within 0.001 of the same outline curve.
-                            if (!edge1Finded && Module1.abs(0.0 - curve.Distance(point3)) < 0.001 && Module1.abs(0.0 - curve.Distance(point2)) < 0.001) {
+                            if (!edge1Finded && curve.Distance(point3) < 0.001 && curve.Distance(point2) < 0.001) {
                                 edge1Finded = true;
                             }
-                            if (!edge2Finded && Module1.abs(0.0 - curve.Distance(point2)) < 0.001 && Module1.abs(0.0 - curve.Distance(point1)) < 0.001) {
+                            if (!edge2Finded && curve.Distance(point2) < 0.001 && curve.Distance(point1) < 0.001) {
                                 edge2Finded = true;
                             }
-                            if (!edge3Finded && Module1.abs(0.0 - curve.Distance(point1)) < 0.001 && Module1.abs(0.0 - curve.Distance(point3)) < 0.001) {
+                            if (!edge3Finded && curve.Distance(point1) < 0.001 && curve.Distance(point3) < 0.001) {
                                 edge3Finded = true;
                             }
                             if (edge1Finded && edge2Finded && edge3Finded) break;
                         }
 
                         if (edge1Finded && edge2Finded && edge3Finded) break;
-
-                        ++edgeNumber;
-
                     }
 
                     // Edges not found on the outline are recorded as excluded, so a triangle fully
