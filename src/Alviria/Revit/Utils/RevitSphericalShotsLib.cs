@@ -77,7 +77,7 @@ namespace msclr.interop
 
 		private unsafe void Release()
 		{
-			Module1.DeleteNativeBuffer((void*)_ptr);
+			Module1.DeleteNativeBuffer(_ptr);
 		}
 
 		[HandleProcessCorruptedStateExceptions]
@@ -85,7 +85,7 @@ namespace msclr.interop
 		{
 			if (disposing)
 			{
-				Module1.DeleteNativeBuffer((void*)_ptr);
+				Module1.DeleteNativeBuffer(_ptr);
 				return;
 			}
 			Release();
@@ -109,9 +109,8 @@ namespace msclr.interop
 		/// </summary>
 		public unsafe UnicodeStringHandle(char** _to_object, string _from_object)
 		{
-			nint hGlobalUni = Marshal.StringToHGlobalUni(_from_object);
-			_ip = hGlobalUni;
-			*_to_object = (char*)((IntPtr)_ip).ToPointer();
+			_ip = Marshal.StringToHGlobalUni(_from_object);
+			*_to_object = (char*)_ip;
 		}
 
 		private void Release()
@@ -163,9 +162,9 @@ namespace msclr.interop
 		{
 			foreach (object item in _clean_up_list)
 			{
-				if (item is IDisposable)
+				if (item is IDisposable disposable)
 				{
-					((IDisposable)item).Dispose();
+					disposable.Dispose();
 				}
 			}
 		}
@@ -205,31 +204,27 @@ namespace Alviria.Revit.Utils
 		/// </summary>
 		public static string GetUniqueFilename(string inputFilename)
 		{
-			string text = inputFilename;
-			int num = 1;
+			string filename = inputFilename;
+			int number = 1;
 			if (File.Exists(inputFilename))
 			{
 				string extension = Path.GetExtension(inputFilename);
-				object obj = num;
 				string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(inputFilename);
 				// Example: "C:\shots\pano.jpg" existing gives "pano(1).jpg", then "pano(2).jpg" if
 				// that exists too.
-				string path = string.Format("{0}({1}){2}", fileNameWithoutExtension, obj, extension);
-				text = Path.Combine(Path.GetDirectoryName(inputFilename), path);
-				num++;
+				string path = string.Format("{0}({1}){2}", fileNameWithoutExtension, number, extension);
+				filename = Path.Combine(Path.GetDirectoryName(inputFilename), path);
+				number++;
 				// The check and the later write are separate steps, so a file created in between
 				// is not detected here.
-				while (File.Exists(text))
+				while (File.Exists(filename))
 				{
-					extension = Path.GetExtension(inputFilename);
-					obj = num;
-					fileNameWithoutExtension = Path.GetFileNameWithoutExtension(inputFilename);
-					path = string.Format("{0}({1}){2}", fileNameWithoutExtension, obj, extension);
-					text = Path.Combine(Path.GetDirectoryName(inputFilename), path);
-					num++;
+					path = string.Format("{0}({1}){2}", fileNameWithoutExtension, number, extension);
+					filename = Path.Combine(Path.GetDirectoryName(inputFilename), path);
+					number++;
 				}
 			}
-			return text;
+			return filename;
 		}
 	}
 	internal class ArrayUtils
@@ -428,7 +423,7 @@ namespace Alviria.Revit.ExtensibleStorage
 			// The schema GUID must stay fixed: Lookup finds a schema already registered in the
 			// session, and changing it would orphan data stored under the old schema in existing
 			// models.
-			Guid guid2 = (m_ShotpointEntitySchemaGUID = new Guid("{D20C57EE-2B71-4759-86E3-D79BCB691A38}"));
+			m_ShotpointEntitySchemaGUID = new Guid("{D20C57EE-2B71-4759-86E3-D79BCB691A38}");
 			m_ShotpointEntitySchema = Schema.Lookup(m_ShotpointEntitySchemaGUID);
 			// A schema is built only when Lookup returns null; building a second schema with the
 			// same GUID is not attempted.
@@ -441,24 +436,15 @@ namespace Alviria.Revit.ExtensibleStorage
 				schemaBuilder.SetWriteAccessLevel(AccessLevel.Public);
 				schemaBuilder.SetVendorId("RevitSphericalShotsLib");
 				schemaBuilder.SetSchemaName("RevitSphericalShotsLib_ElementWithAdvancedProperties");
-				Type type = typeof(bool);
-				Type typeFromHandle = typeof(string);
 				// Each map is keyed by property name, so one element can hold any number of named
 				// properties per value type; a key can appear once per map.
-				schemaBuilder.AddMapField("BoolProperties", typeFromHandle, type);
-				Type type2 = typeof(int);
-				Type typeFromHandle2 = typeof(string);
-				schemaBuilder.AddMapField("IntProperties", typeFromHandle2, type2);
-				Type type3 = typeof(string);
-				Type typeFromHandle3 = typeof(string);
-				schemaBuilder.AddMapField("StringProperties", typeFromHandle3, type3);
-				Type type4 = typeof(double);
-				Type typeFromHandle4 = typeof(string);
-				FieldBuilder fieldBuilder = schemaBuilder.AddMapField("DoubleProperties", typeFromHandle4, type4);
+				schemaBuilder.AddMapField("BoolProperties", typeof(string), typeof(bool));
+				schemaBuilder.AddMapField("IntProperties", typeof(string), typeof(int));
+				schemaBuilder.AddMapField("StringProperties", typeof(string), typeof(string));
+				FieldBuilder fieldBuilder = schemaBuilder.AddMapField("DoubleProperties", typeof(string), typeof(double));
 				// Double map fields need a spec set before Finish; Custom stores the values
 				// without unit conversion.
-				ForgeTypeId custom = SpecTypeId.Custom;
-				fieldBuilder.SetSpec(custom);
+				fieldBuilder.SetSpec(SpecTypeId.Custom);
 				m_ShotpointEntitySchema = schemaBuilder.Finish();
 			}
 		}
@@ -588,11 +574,9 @@ namespace Alviria.Revit.SphericalShotsAPI
 		public ShotpointCreationOptions()
 		{
 			m_ShotpointName = "new_spherical_shotpoint";
-			string empty = string.Empty;
-			m_ShotpointComment = empty;
+			m_ShotpointComment = string.Empty;
 			m_ShotpointContext = string.Empty;
-			// Projection type defaults to 1.
-			m_ProjectionType = 1;
+			m_ProjectionType = ShotpointProjection.Circular;
 			m_ShotpointView = null;
 			m_ShotpointPosition = new XYZ(0.0, 0.0, 0.0);
 			m_ShotpointDirection = new XYZ(0.0, 0.0, 1.0);
