@@ -18,10 +18,7 @@ using SnapshotLib.Scene;
 namespace ZenveRix.FishEye {
   using Autodesk.Revit.Exceptions;
   using Autodesk.Revit.UI.Selection;
-  using ObvaTix.Revit.FishEye;
   using Newtonsoft.Json;
-  using Alviria.Revit.FishEye;
-  using System.Collections.Generic;
   partial class DockableManagePaneRequestHandler:IExternalEventHandler {
     bool workIsDone_ = false;
     string m_Name = "Fish eye manage panel handler";
@@ -41,7 +38,7 @@ namespace ZenveRix.FishEye {
     /// <summary>
     /// Set by MakeScene; MakeShots skips all work while it is null.
     /// </summary>
-    private unsafe SnapshotLib.Scene.Scene3D* scene_ = (SnapshotLib.Scene.Scene3D*)0;
+    private unsafe SnapshotLib.Scene.Scene3D* scene_ = null;
     /// <summary>
     /// Ids of the shot points that the next makeShots request renders; makeScene and the camera
     /// selection dialog refill it.
@@ -138,8 +135,7 @@ namespace ZenveRix.FishEye {
               // happens.
               if (shotpoints.Count > 0) {
                 selectedShotpoints_.Clear();
-                ElementId id= shotpoints[shotpoints.Count - 1].Id;
-                selectedShotpoints_.AddLast(id);
+                selectedShotpoints_.AddLast(shotpoints[shotpoints.Count - 1].Id);
                 MakeScene(uiapp);
               }
             } catch (System.Exception ex) {
@@ -239,9 +235,7 @@ namespace ZenveRix.FishEye {
       options.Name=string.Format("{0}-{1}",StringConstants.SHOTPOINT_NAME_PREFIX,shotpoints.Count+1);
       Transaction transaction=new Transaction(document,string.Format("{0} - {1}",StringConstants.APPLICATION_NAME,StringConstants.TRANSACTION_SHOTPOINT_CREATION));
       transaction.Start();
-      if (Shotpoint.Create(options).Build()) {
-        Console.Write("");
-      }
+      Shotpoint.Create(options).Build();
       transaction.Commit();
     }
     /// <summary>
@@ -311,7 +305,7 @@ namespace ZenveRix.FishEye {
           pwd = m_Parent2.GetOutputFolder();
         }else
           pwd = string.Empty;
-        ZenveRix.FishEye.SunPath.CameraSelectionDialog csd= new ZenveRix.FishEye.SunPath.CameraSelectionDialog(shotpoints,pwd);
+        CameraSelectionDialog csd=new CameraSelectionDialog(shotpoints,pwd);
         // OK only saves the edited context file paths; Yes also renders the chosen cameras.
         if (csd.ShowDialog()==System.Windows.Forms.DialogResult.OK) {
           try {
@@ -360,8 +354,7 @@ namespace ZenveRix.FishEye {
               // scene is built from them.
               selectedShotpoints_.Clear();
                 foreach (Shotpoint shotpoint in cameras) {
-                var id=shotpoint.Id;
-                selectedShotpoints_.AddLast(id);
+                selectedShotpoints_.AddLast(shotpoint.Id);
                 }
               MakeScene(uiapp);
             }
@@ -427,7 +420,6 @@ namespace ZenveRix.FishEye {
       Document doc=uiapp.ActiveUIDocument.Document;
       Autodesk.Revit.DB.View activeView=uiapp.ActiveUIDocument.Document.ActiveView;
       LinkedList<Shotpoint> selectedShotpoints=new LinkedList<Shotpoint>();
-      m_Parent2.GetOutputFolder();
       if (scene_!=null) {
         ShotpointsManager manager=ShotpointsManager.Instance;
         ElementId activeViewId=activeView.Id;
@@ -461,8 +453,7 @@ namespace ZenveRix.FishEye {
             }
           }
         } else {
-          string name=StringConstants.MANAGE_PANEL_SOLAR_MAP_LOCATION_ITEM_CUSTOM_NAME;
-          shotCreator.SunMap.Location=name;
+          shotCreator.SunMap.Location=StringConstants.MANAGE_PANEL_SOLAR_MAP_LOCATION_ITEM_CUSTOM_NAME;
         }
         // The thread gets a single object, so the shot points and the creator are packed in a
         // fixed order: list first, creator second.

@@ -11,7 +11,7 @@ namespace ZenveRix.FishEye {
       return (RequestId)Interlocked.Exchange(ref m_Request,0);
     }
     public void Make(RequestId request){
-      Interlocked.Exchange(ref m_Request,(int)(request));
+      Interlocked.Exchange(ref m_Request,(int)request);
     }
     public Request() {
       m_Request=0;

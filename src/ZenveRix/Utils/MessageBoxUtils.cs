@@ -12,9 +12,7 @@ namespace ZenveRix.Utils
         /// </summary>
         public static DialogResult ShowMessageBox(string text, string errorCode)
         {
-            string strCaption;
-            strCaption = StringConstants.APPLICATION_NAME;
-            return MessageBox.Show(string.Format("{0}. {1}", errorCode, text), strCaption);
+            return MessageBox.Show(string.Format("{0}. {1}", errorCode, text), StringConstants.APPLICATION_NAME);
         }
         public static DialogResult ShowMessageBox(string text)
         {

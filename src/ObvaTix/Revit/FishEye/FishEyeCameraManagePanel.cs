@@ -619,8 +619,7 @@ namespace ObvaTix.Revit.FishEye
       // The text box and button are combined into one element so they fill a single property row
       // of the grid.
       var stackPanel = Alviria.Revit.Utils.ManagePanelUtils.CreateTextboxWithButton(contextImageFileTextbox_, contextImageFileButton_);
-      var propertyName = StringConstants.MANAGE_PANEL_CAMERA_FORMAT_REFLECT_X_PROPERTY_NAME;
-      Module1.AddPropertyToGrid(contextGrid_, propertyName, stackPanel);
+      Module1.AddPropertyToGrid(contextGrid_, StringConstants.MANAGE_PANEL_CAMERA_FORMAT_REFLECT_X_PROPERTY_NAME, stackPanel);
 
       contextPanel_.Children.Add(contextGrid_);
       contextButtonsGrid_ = new Grid();
@@ -743,7 +742,7 @@ namespace ObvaTix.Revit.FishEye
     private System.ValueType GetDatePickerDateTime(DatePicker dataPicker)
     {
       if (dataPicker.SelectedDate != null)
-        return (System.ValueType)dataPicker.SelectedDate.Value;
+        return dataPicker.SelectedDate.Value;
       else
         return null;
     }
