@@ -185,14 +185,11 @@ namespace Alviria.Revit.SphericalShotsAPI
 
             // arrow
             var pts = new XYZ[3];
-            var pt0 = xNormLine.GetEndPoint(1);
-            pts[0] = pt0;
-            var middlePoind = Line.CreateBound(xNormLine.GetEndPoint(1), viewUpLine.GetEndPoint(0));
-            var pt1 = middlePoind.Evaluate(0.2, true);
-            pts[1] = pt1;
-            var middlePoind2 = Line.CreateBound(xNormLine.GetEndPoint(1), viewUpLine.GetEndPoint(1));
-            var pt2 = middlePoind2.Evaluate(0.2, true);
-            pts[2] = pt2;
+            pts[0] = xNormLine.GetEndPoint(1);
+            var middleLine = Line.CreateBound(xNormLine.GetEndPoint(1), viewUpLine.GetEndPoint(0));
+            pts[1] = middleLine.Evaluate(0.2, true);
+            var middleLine2 = Line.CreateBound(xNormLine.GetEndPoint(1), viewUpLine.GetEndPoint(1));
+            pts[2] = middleLine2.Evaluate(0.2, true);
             var face = new TessellatedFace(new List<XYZ>(pts), CustomGraphicsStyles.ArrowMaterialId);
             tsb.AddFace(face);
             tsb.CloseConnectedFaceSet();
@@ -269,12 +266,12 @@ namespace Alviria.Revit.SphericalShotsAPI
             }
             else
             {
-                var bottomPoind = position.Add(rightDirection.Negate()).Add(viewup * (0.5f));
-                var topPoint = position.Add(rightDirection.Negate()).Add(viewup.Negate() * (0.5f));
-                var line1 = Line.CreateBound(topPoint, bottomPoind);
-                var topPoind = position.Add(rightDirection).Add(viewup * (0.5f));
-                var bottomPoint = position.Add(rightDirection).Add(viewup.Negate() * (0.5f));
-                var line2 = Line.CreateBound(bottomPoint, topPoind);
+                var topPoint = position.Add(rightDirection.Negate()).Add(viewup * (0.5f));
+                var bottomPoint = position.Add(rightDirection.Negate()).Add(viewup.Negate() * (0.5f));
+                var line1 = Line.CreateBound(bottomPoint, topPoint);
+                topPoint = position.Add(rightDirection).Add(viewup * (0.5f));
+                bottomPoint = position.Add(rightDirection).Add(viewup.Negate() * (0.5f));
+                var line2 = Line.CreateBound(bottomPoint, topPoint);
 
                 endPoint = line2.GetEndPoint(0);
                 var line3 = Line.CreateBound(line1.GetEndPoint(0), endPoint);
@@ -292,12 +289,12 @@ namespace Alviria.Revit.SphericalShotsAPI
                 shotpointGeometryObjects.Add(line3);
                 shotpointGeometryObjects.Add(line4);
 
-                topPoind = position.Add(rightDirection.Negate() * 2f).Add(viewup);
+                topPoint = position.Add(rightDirection.Negate() * 2f).Add(viewup);
                 bottomPoint = position.Add(rightDirection.Negate() * 2f).Add(viewup.Negate());
-                var line5 = Line.CreateBound(bottomPoint, topPoind);
-                topPoind = position.Add(rightDirection * 2f).Add(viewup);
+                var line5 = Line.CreateBound(bottomPoint, topPoint);
+                topPoint = position.Add(rightDirection * 2f).Add(viewup);
                 bottomPoint = position.Add(rightDirection * 2f).Add(viewup.Negate());
-                var line6 = Line.CreateBound(bottomPoint, topPoind);
+                var line6 = Line.CreateBound(bottomPoint, topPoint);
                 endPoint = line6.GetEndPoint(0);
                 var line7 = Line.CreateBound(line5.GetEndPoint(0), endPoint);
                 endPoint = line6.GetEndPoint(1);
@@ -314,12 +311,12 @@ namespace Alviria.Revit.SphericalShotsAPI
                 shotpointGeometryObjects.Add(line7);
                 shotpointGeometryObjects.Add(line8);
 
-                topPoind = position.Add(rightDirection.Negate().Multiply(3f)).Add(viewup.Multiply(2f));
+                topPoint = position.Add(rightDirection.Negate().Multiply(3f)).Add(viewup.Multiply(2f));
                 bottomPoint = position.Add(rightDirection.Negate().Multiply(3f)).Add(viewup.Negate().Multiply(2f));
-                var line9 = Line.CreateBound(bottomPoint, topPoind);
-                topPoind = position.Add(rightDirection.Multiply(3f)).Add(viewup.Multiply(2f));
+                var line9 = Line.CreateBound(bottomPoint, topPoint);
+                topPoint = position.Add(rightDirection.Multiply(3f)).Add(viewup.Multiply(2f));
                 bottomPoint = position.Add(rightDirection.Multiply(3f)).Add(viewup.Negate().Multiply(2f));
-                var line10 = Line.CreateBound(bottomPoint, topPoind);
+                var line10 = Line.CreateBound(bottomPoint, topPoint);
                 endPoint = line10.GetEndPoint(0);
                 var line11 = Line.CreateBound(line9.GetEndPoint(0), endPoint);
                 endPoint = line10.GetEndPoint(1);
@@ -375,43 +372,30 @@ namespace Alviria.Revit.SphericalShotsAPI
                 // integers
                 var intShotpointProperties = new Dictionary<string, int>();
                 // The view id is stored as an int and rebuilt with new ElementId(int) in Init.
-                var parentId = this.Options.View.Id.IntegerValue;
-                intShotpointProperties.Add("parent", parentId);                
+                intShotpointProperties.Add("parent", this.Options.View.Id.IntegerValue);                
                 shotpointEntity.Set<IDictionary<string, int>>("IntProperties", intShotpointProperties);
 
                 // doubles
                 var doubleShotpointProperties = new Dictionary<string, double>();
-                var positionX = this.Options.Position.X;
-                doubleShotpointProperties.Add("position_x", positionX);
-                var positionY = this.Options.Position.Y;
-                doubleShotpointProperties.Add("position_y", positionY);
-                var positionZ = this.Options.Position.Z;
-                doubleShotpointProperties.Add("position_z", positionZ);
-                var directionX = this.Options.Direction.X;
-                doubleShotpointProperties.Add("direction_x", directionX);
-                var directionY = this.Options.Direction.Y;
-                doubleShotpointProperties.Add("direction_y", directionY);
-                var directionZ = this.Options.Direction.Z;
-                doubleShotpointProperties.Add("direction_z", directionZ);
-                var viewupX = this.Options.ViewUp.X;
-                doubleShotpointProperties.Add("viewup_x", viewupX);
-                var viewupY = this.Options.ViewUp.Y;
-                doubleShotpointProperties.Add("viewup_y", viewupY);
-                var viewupZ = this.Options.ViewUp.Z;
-                doubleShotpointProperties.Add("viewup_z", viewupZ);
+                doubleShotpointProperties.Add("position_x", this.Options.Position.X);
+                doubleShotpointProperties.Add("position_y", this.Options.Position.Y);
+                doubleShotpointProperties.Add("position_z", this.Options.Position.Z);
+                doubleShotpointProperties.Add("direction_x", this.Options.Direction.X);
+                doubleShotpointProperties.Add("direction_y", this.Options.Direction.Y);
+                doubleShotpointProperties.Add("direction_z", this.Options.Direction.Z);
+                doubleShotpointProperties.Add("viewup_x", this.Options.ViewUp.X);
+                doubleShotpointProperties.Add("viewup_y", this.Options.ViewUp.Y);
+                doubleShotpointProperties.Add("viewup_z", this.Options.ViewUp.Z);
                 // The unit passed here must match the one used in Init's Get.
                 shotpointEntity.Set<IDictionary<string, double>>("DoubleProperties", doubleShotpointProperties, UnitTypeId.Custom);
 
                 // strings
                 var stringShotpointProperties = new Dictionary<string, string>();
-                var name = this.Options.Name;
                 // A null Name, Comment or Context is added as null. The "type" entry is written
                 // but Init never reads it.
-                stringShotpointProperties.Add("name", name);
-                var comment = this.Options.Comment;
-                stringShotpointProperties.Add("comment", comment);
-                var contextPath = this.Options.Context;
-                stringShotpointProperties.Add("context", contextPath);
+                stringShotpointProperties.Add("name", this.Options.Name);
+                stringShotpointProperties.Add("comment", this.Options.Comment);
+                stringShotpointProperties.Add("context", this.Options.Context);
                 stringShotpointProperties.Add("type", "shotpoint");
                 shotpointEntity.Set<IDictionary<string, string>>("StringProperties", stringShotpointProperties);
 
@@ -519,8 +503,8 @@ namespace Alviria.Revit.SphericalShotsAPI
             var posY = UnitConverter.Meters(position.Y);
             var posZ = UnitConverter.Meters(position.Z);
 
-            var invariantCulture = CultureInfo.CreateSpecificCulture("en-US");
-            return String.Format(invariantCulture, "({0:0.####}, {1:0.####}, {2:0.####})", posX, posY, posZ);
+            var usCulture = CultureInfo.CreateSpecificCulture("en-US");
+            return String.Format(usCulture, "({0:0.####}, {1:0.####}, {2:0.####})", posX, posY, posZ);
         }
 
         /// <summary>
