@@ -10,7 +10,7 @@ namespace ZenveRix.FishEye {
     /// a failure here reaches the caller, which unblocks the buttons.
     /// </summary>
     private unsafe void MakeScene(UIApplication uiapp) {
-      m_Parent2.BlockButtons(true);
+      m_Parent.BlockButtons(true);
       SceneCreator sceneCreator=new SceneCreator();
       sceneCreator.createScene(uiapp.ActiveUIDocument.Document.ActiveView);
       scene_=(SnapshotLib.Scene.Scene3D*)sceneCreator.getScene();
@@ -27,18 +27,18 @@ namespace ZenveRix.FishEye {
       try {
         int done=0;
         foreach (Shotpoint shotpoint in shotpoints) {
-          m_Parent2.SetStatusLabelFromOutside(string.Format("{0}: {1}",StringConstants.MANAGE_PANEL_SHOT_STATUS_LABEL_PREFIX,shotpoint.Options.Name));
+          m_Parent.SetStatusLabelFromOutside(string.Format("{0}: {1}",StringConstants.MANAGE_PANEL_SHOT_STATUS_LABEL_PREFIX,shotpoint.Options.Name));
           shotCreator.MakeShot(shotpoint,scene_);
           done++;
           // A percentage: 3 of 12 done is 25.
-          m_Parent2.SetProgressBarValueFromOutside(100.0*done/shotpoints.Count);
+          m_Parent.SetProgressBarValueFromOutside(100.0*done/shotpoints.Count);
         }
       } catch (System.Exception ex) {
         string errorCode="E105";
         Logger.Instance.Print(ex.Message,errorCode);
         MessageBoxUtils.ShowMessageBox(ex.Message,errorCode);
       }
-      m_Parent2.BlockButtonsFromOutside(false);
+      m_Parent.BlockButtonsFromOutside(false);
     }
   }
 }

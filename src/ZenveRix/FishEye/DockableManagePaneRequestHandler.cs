@@ -26,14 +26,14 @@ namespace ZenveRix.FishEye {
     public Request Request {
       get { return m_Request; }
     }
-    ObvaTix.Revit.FishEye.FishEyeCameraManagePanel m_Parent2 = null;
-    public ObvaTix.Revit.FishEye.FishEyeCameraManagePanel Parent2 {
-      get { return m_Parent2; }
-      set { m_Parent2 = value; }
+    ObvaTix.Revit.FishEye.FishEyeCameraManagePanel m_Parent = null;
+    public ObvaTix.Revit.FishEye.FishEyeCameraManagePanel Parent {
+      get { return m_Parent; }
+      set { m_Parent = value; }
     }
     public DockableManagePaneRequestHandler(ObvaTix.Revit.FishEye.FishEyeCameraManagePanel parent):
       this() {
-      m_Parent2=parent;
+      m_Parent=parent;
     }
     /// <summary>
     /// Set by MakeScene; MakeShots skips all work while it is null.
@@ -75,17 +75,17 @@ namespace ZenveRix.FishEye {
               Alviria.Revit.FishEye.MainCfg.Instance.Init();
               // Shot points are shown for the duration of picking so the user sees what exists,
               // then hidden again if the panel has them hidden.
-              if (!m_Parent2.IsShotpointsVisible()) {
+              if (!m_Parent.IsShotpointsVisible()) {
                 SetShotpointsVisability(uiapp,true);
               }
               SetShotpoint(uiapp,true);
-              if (!m_Parent2.IsShotpointsVisible()) {
+              if (!m_Parent.IsShotpointsVisible()) {
                 SetShotpointsVisability(uiapp,false);
               }
               break;
          case RequestId.pickShotpoints:
               Alviria.Revit.FishEye.MainCfg.Instance.Init();
-              if (!m_Parent2.IsShotpointsVisible()) {
+              if (!m_Parent.IsShotpointsVisible()) {
                 SetShotpointsVisability(uiapp,true);
               }
               // Keeps picking until the user cancels; the cancel exception is the only way out of
@@ -97,7 +97,7 @@ namespace ZenveRix.FishEye {
                   break;
                 }
               }
-              if (!m_Parent2.IsShotpointsVisible()) {
+              if (!m_Parent.IsShotpointsVisible()) {
                 SetShotpointsVisability(uiapp,false);
               }
               break;
@@ -118,10 +118,10 @@ namespace ZenveRix.FishEye {
          case RequestId.makeScene:
             // Without a valid output folder the scene is not built; cancelling the folder dialog
             // abandons the request.
-            if(!Directory.Exists(m_Parent2.GetOutputFolder())) {
+            if(!Directory.Exists(m_Parent.GetOutputFolder())) {
               using (var psd = new System.Windows.Forms.FolderBrowserDialog()) {
                 if (psd.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
-                  m_Parent2.SetOutputFolder(psd.SelectedPath);
+                  m_Parent.SetOutputFolder(psd.SelectedPath);
                 } else {
                   break;
                 }
@@ -143,11 +143,11 @@ namespace ZenveRix.FishEye {
               MessageBoxUtils.ShowMessageBox(ex.Message,errorCode);
               Logger.Instance.Print(ex.Message, errorCode);
               // Buttons are unblocked here because the failed build will not unblock them itself.
-              m_Parent2.BlockButtons(false);
+              m_Parent.BlockButtons(false);
             }
             break;
          case RequestId.openFolder:
-              string folderPath = m_Parent2.GetOutputFolder();
+              string folderPath = m_Parent.GetOutputFolder();
               // Falls back to the project file's folder; an unsaved project has an empty PathName,
               // so no browser opens.
               if (string.IsNullOrEmpty(folderPath) || !Directory.Exists(folderPath)) {
@@ -202,7 +202,7 @@ namespace ZenveRix.FishEye {
           XYZ normalTemp=face.ComputeNormal(reference.UVPoint);
           // A camera direction of 0 keeps the normal straight up even on walls, so the offset and
           // the view both point upward.
-          if (m_Parent2.GetCameraDirection()!=0) {
+          if (m_Parent.GetCameraDirection()!=0) {
             normal=normalTemp;
           }
           finalPoint=finalPoint.Add(normal.Multiply(MainCfg.Instance.ShotpointOffset));
@@ -263,15 +263,15 @@ namespace ZenveRix.FishEye {
     private void UpdateLocation(UIApplication uiapp) {
       // Location type 0 takes coordinates from the project site; other types leave the panel's
       // values as the user entered them.
-      if(m_Parent2.GetLocationType()==0){
+      if(m_Parent.GetLocationType()==0){
         Document document = uiapp.ActiveUIDocument.Document;
         if (document!=null&&document.ActiveProjectLocation!=null) {
           SiteLocation siteLocation=document.ActiveProjectLocation.GetSiteLocation();
           if (siteLocation!=null) {
             // Revit stores latitude and longitude in radians; dividing by pi/180 gives degrees, so
             // 0.5236 rad becomes 30.
-            m_Parent2.SetLatitude(siteLocation.Latitude/(Math.PI/180.0));
-            m_Parent2.SetLongitude(siteLocation.Longitude/(Math.PI/180.0));
+            m_Parent.SetLatitude(siteLocation.Latitude/(Math.PI/180.0));
+            m_Parent.SetLongitude(siteLocation.Longitude/(Math.PI/180.0));
           }
         }
       }
@@ -302,7 +302,7 @@ namespace ZenveRix.FishEye {
         // Passing the output folder lets the dialog read cameras from existing snapshots; an empty
         // path means no folder is used.
         if (onlyNewShots) {
-          pwd = m_Parent2.GetOutputFolder();
+          pwd = m_Parent.GetOutputFolder();
         }else
           pwd = string.Empty;
         CameraSelectionDialog csd=new CameraSelectionDialog(shotpoints,pwd);
@@ -329,10 +329,10 @@ namespace ZenveRix.FishEye {
         } else if (csd.DialogResult==System.Windows.Forms.DialogResult.Yes) {
           // As with makeScene, rendering needs an existing output folder; cancelling the folder
           // dialog drops the whole request.
-          if (!Directory.Exists(m_Parent2.GetOutputFolder())) {
+          if (!Directory.Exists(m_Parent.GetOutputFolder())) {
             var psd=new System.Windows.Forms.FolderBrowserDialog();
             if (psd.ShowDialog()==System.Windows.Forms.DialogResult.OK) {
-              m_Parent2.SetOutputFolder(psd.SelectedPath);
+              m_Parent.SetOutputFolder(psd.SelectedPath);
             } else {
               return;
             }
@@ -362,7 +362,7 @@ namespace ZenveRix.FishEye {
             string errorCode="E102";
             MessageBoxUtils.ShowMessageBox(ex.Message,errorCode);
             Logger.Instance.Print(ex.Message,errorCode);
-            m_Parent2.BlockButtons(false);
+            m_Parent.BlockButtons(false);
           }
         }
     }
@@ -434,18 +434,18 @@ namespace ZenveRix.FishEye {
         shotCreator.DocumentTitle=doc.Title;
         shotCreator.ViewTitle=activeView.Title;
         // The JPG flag is set from the panel's PNG export option.
-        shotCreator.JPG=m_Parent2.NeedExportPNG();
-        shotCreator.SVG=m_Parent2.NeedExportSVG();
-        shotCreator.PDF=m_Parent2.NeedExportPDF();
-        shotCreator.ReflectX=m_Parent2.NeedReflectX();
-        shotCreator.ReflectY=m_Parent2.NeedReflectY();
-        shotCreator.OutputFolder=m_Parent2.GetOutputFolder();
-        shotCreator.ShotStyle=m_Parent2.GetShotStyle();
-        shotCreator.CreateLayout=m_Parent2.NeedCreateSubstrate();
-        shotCreator.SunMap=m_Parent2.GetSettings();
+        shotCreator.JPG=m_Parent.NeedExportPNG();
+        shotCreator.SVG=m_Parent.NeedExportSVG();
+        shotCreator.PDF=m_Parent.NeedExportPDF();
+        shotCreator.ReflectX=m_Parent.NeedReflectX();
+        shotCreator.ReflectY=m_Parent.NeedReflectY();
+        shotCreator.OutputFolder=m_Parent.GetOutputFolder();
+        shotCreator.ShotStyle=m_Parent.GetShotStyle();
+        shotCreator.CreateLayout=m_Parent.NeedCreateSubstrate();
+        shotCreator.SunMap=m_Parent.GetSettings();
         // With the project location the sun map is labelled with the site place name; otherwise it
         // gets a fixed custom label.
-        if (m_Parent2.GetLocationType()==0) {
+        if (m_Parent.GetLocationType()==0) {
           if (doc!=null&&doc.ActiveProjectLocation!=null) {
             SiteLocation siteLocation=doc.ActiveProjectLocation.GetSiteLocation();
             if (siteLocation!=null) {

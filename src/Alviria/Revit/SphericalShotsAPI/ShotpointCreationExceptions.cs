@@ -15,7 +15,7 @@ namespace Alviria.Revit.SphericalShotsAPI
         //  Restrict constructors
         //
         private ShotpointCreationExceptions(
-          ShotpointCreationExceptions A_0
+          ShotpointCreationExceptions other
         )
         {
             throw new System.InvalidOperationException(

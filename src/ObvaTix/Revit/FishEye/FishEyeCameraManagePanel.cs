@@ -42,7 +42,7 @@ namespace ObvaTix.Revit.FishEye
       // The handler and external event are created before InitializeComponent. Building the solar
       // map panel selects the first location item, which calls MakeRequest, and that needs both
       // fields already set.
-      externalEventHandler_ = new ZenveRix.FishEye.DockableManagePaneRequestHandler() { Parent2 = this };
+      externalEventHandler_ = new ZenveRix.FishEye.DockableManagePaneRequestHandler() { Parent = this };
       externalEvent_ = ExternalEvent.Create(externalEventHandler_);
 
       InitializeComponent();
@@ -310,7 +310,7 @@ namespace ObvaTix.Revit.FishEye
       // Initialize panels
       InitializeSolarMapPanel();
       InitializeCameraPanel();
-      InitializeShotpoinsPanel();
+      InitializeShotpointsPanel();
       InitializeShotPanel();
 
       // Set main scroll
@@ -423,7 +423,7 @@ namespace ObvaTix.Revit.FishEye
     }
 
 
-    void InitializeShotpoinsPanel()
+    void InitializeShotpointsPanel()
     {
       shotPointsExpander_ = new RevitStyleExpander(StringConstants.MANAGE_PANEL_SHOTPOINTS_EXPANDER_TITLE, m_ArrowUpBitmapImage, m_ArrowDownBitmapImage);
 
@@ -571,7 +571,7 @@ namespace ObvaTix.Revit.FishEye
       newShotsButton_.Margin = new Thickness(0, 5, 0, 5);
       newShotsButton_.ToolTip = StringConstants.MANAGE_PANEL_SHOT_NEW_SHOTS_BUTTON_TITLE;
       newShotsButton_.Content = Module1.GetImage("Ico/camera_selection_new-100.png");
-      newShotsButton_.Click += new RoutedEventHandler(OnSelectCamerasButton2_Click);
+      newShotsButton_.Click += new RoutedEventHandler(OnNewShotsButton_Click);
       Grid.SetRow(newShotsButton_, 0);
       Grid.SetColumn(newShotsButton_, 2);
       shotButtonsGrid_.Children.Add(newShotsButton_);
@@ -906,7 +906,7 @@ namespace ObvaTix.Revit.FishEye
       MakeRequest(ZenveRix.FishEye.RequestId.SELECT_CAMERAS);
     }
 
-    private void OnSelectCamerasButton2_Click(object sender, System.Windows.RoutedEventArgs e)
+    private void OnNewShotsButton_Click(object sender, System.Windows.RoutedEventArgs e)
     {
       MakeRequest(ZenveRix.FishEye.RequestId.SELECT_CAMERAS2);
     }

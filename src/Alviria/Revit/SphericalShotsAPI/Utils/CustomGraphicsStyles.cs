@@ -62,35 +62,33 @@ namespace Alviria.Revit.SphericalShotsAPI.Utils
 
             // select the Lines category
             Categories allCat = document.Settings.Categories;      // Category Manager
-            // New subcategories are added under the Lines category, whatever the variable name
-            // says.
-            Category catGenericModels = allCat.get_Item(BuiltInCategory.OST_Lines);
+            Category linesCategory = allCat.get_Item(BuiltInCategory.OST_Lines);
 
             //X AXIS
             if (!graphicStyles.ContainsKey(X_AXIS_GRAPHICS_STYLE_NAME)) {
                 // Red lines of weight 3 for X, green for Y, blue for Z and black for other lines.
-                Category catXAxis = allCat.NewSubcategory(catGenericModels, X_AXIS_GRAPHICS_STYLE_NAME);
+                Category catXAxis = allCat.NewSubcategory(linesCategory, X_AXIS_GRAPHICS_STYLE_NAME);
                 catXAxis.SetLineWeight(3, GraphicsStyleType.Projection);
                 catXAxis.LineColor = new Color(200, 0, 0);
             }
 
             //Y AXIS
             if (!graphicStyles.ContainsKey(Y_AXIS_GRAPHICS_STYLE_NAME)) {
-                Category catYAxis = allCat.NewSubcategory(catGenericModels, Y_AXIS_GRAPHICS_STYLE_NAME);
+                Category catYAxis = allCat.NewSubcategory(linesCategory, Y_AXIS_GRAPHICS_STYLE_NAME);
                 catYAxis.SetLineWeight(3, GraphicsStyleType.Projection);
                 catYAxis.LineColor = new Color(0, 200, 0);
             }
 
             //Z AXIS
             if (!graphicStyles.ContainsKey(Z_AXIS_GRAPHICS_STYLE_NAME)) {
-                Category catZAxis = allCat.NewSubcategory(catGenericModels, Z_AXIS_GRAPHICS_STYLE_NAME);
+                Category catZAxis = allCat.NewSubcategory(linesCategory, Z_AXIS_GRAPHICS_STYLE_NAME);
                 catZAxis.SetLineWeight(3, GraphicsStyleType.Projection);
                 catZAxis.LineColor = new Color(0, 0, 200);
             }
 
             //OTHER
             if (!graphicStyles.ContainsKey(OTHER_GRAPHICS_STYLE_NAME)) {
-                Category catOther = allCat.NewSubcategory(catGenericModels, OTHER_GRAPHICS_STYLE_NAME);
+                Category catOther = allCat.NewSubcategory(linesCategory, OTHER_GRAPHICS_STYLE_NAME);
                 catOther.SetLineWeight(3, GraphicsStyleType.Projection);
                 catOther.LineColor = new Color(0, 0, 0);
             }
